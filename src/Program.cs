@@ -62,9 +62,9 @@ namespace DisableECName
         public static bool CheckECSchema()
         {
             DgnECManager manager = DgnECManager.Manager;
-            var enumerable = manager.DiscoverSchemas(Session.Instance.GetActiveDgnFile(), ReferencedModelScopeOption.Self, true);
+            var schemaNames = manager.DiscoverSchemas(Session.Instance.GetActiveDgnFile(), ReferencedModelScopeOption.Self, true);
 
-            foreach(string name in enumerable)
+            foreach(string name in schemaNames)
             {
                 // DiscoverSchemas returns full names with a version suffix, so only the part
                 // before the first dot is compared; any existing version of the schema counts as
