@@ -42,12 +42,12 @@ namespace DisableECName
             int myMajorVersion = 1;
             int myMinorVersion = 0;
             FindInstancesScope scope = FindInstancesScope.CreateScope(Session.Instance.GetActiveDgnFile(), new FindInstancesScopeOption());
-            IECSchema dimSchema = DgnECManager.Manager.LocateSchemaInScope(scope, "DgnCustomAttributes", myMajorVersion, myMinorVersion, SchemaMatchType.Exact);
+            IECSchema customAttributesSchema = DgnECManager.Manager.LocateSchemaInScope(scope, "DgnCustomAttributes", myMajorVersion, myMinorVersion, SchemaMatchType.Exact);
             // When the DgnCustomAttributes schema is absent, the class is still built but without
             // the attribute, so its instances will keep naming their host element.
-            if (null != dimSchema)
+            if (null != customAttributesSchema)
             {
-                IECClass caDefinition = dimSchema.GetClass("ItemIdentifiesHost");
+                IECClass caDefinition = customAttributesSchema.GetClass("ItemIdentifiesHost");
                 IECInstance customAttribute = caDefinition.CreateInstance();
                 // Setting ShouldIdentifyHost to false is what stops records of this class from
                 // naming the element they are attached to.
